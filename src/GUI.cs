@@ -8,6 +8,14 @@ namespace EVTARIX.obvoDex.EVM
 {
 	public partial class GUI : System.Windows.Forms.Form
 	{ 
+        private int INT0_Cntr, INT1_Cntr, INT2_Cntr, INT3_Cntr;
+        private bool MFG_FirmwareVersion_OK, MFG_ADC_DAC_OK, MFG_PWM_OK;
+
+        public GUI()
+        {
+            InitializeComponent();
+        }
+
 	    private delegate void DataReceivedMethodDelegate_FirmwareVersion_Read(FirmwareVersion_Read Packet);
         private void DataReceivedFirmwareVersion_Read(FirmwareVersion_Read Packet)
         {

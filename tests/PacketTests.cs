@@ -1,0 +1,58 @@
+using System;
+using Xunit;
+using EVTARIX.obvoDex.EVM;
+
+namespace EVM.Tests
+{
+    public class PacketTests
+    {
+        [Fact]
+        public void ADC_volts_follow_the_reference_and_stay_zero_for_an_external_one()
+        {
+            // Codes 4095, 2048, 0, 1 after the reference byte.
+            byte[] Codes = { 0xFF, 0x0F, 0x00, 0x08, 0x00, 0x00, 0x01, 0x00 };
+            float[] Volts = { 3.3f, 1.5f, 2.5f };
+            for(int VREF = 0; VREF < 3; VREF++)
+            {
+                ADC_ConvertAndRead Packet = new ADC_ConvertAndRead(Payload((byte)VREF, Codes));
+                Assert.Equal((ADC_VREF)VREF, Packet.VREF);
+                Assert.Equal(4095, Packet.ADC0_DEC);
+                Assert.Equal(Volts[VREF], Packet.ADC0_FLT, 4);
+                Assert.Equal(Volts[VREF] * 2048 / 4095, Packet.ADC1_FLT, 4);
+                Assert.Equal(0f, Packet.ADC2_FLT);
+                Assert.Equal(Volts[VREF] / 4095, Packet.ADC3_FLT, 6);
+            }
+            ADC_ConvertAndRead External = new ADC_ConvertAndRead(Payload((byte)ADC_VREF.External_VREF, Codes));
+            Assert.Equal(2048, External.ADC1_DEC);
+            Assert.Equal(0f, External.ADC0_FLT);
+            Assert.Equal(0f, External.ADC1_FLT);
+        }
+
+        [Fact]
+        public void FEC_payload_is_four_little_endian_counters_of_nine_bytes()
+        {
+            byte[] Data = new byte[36];
+            // FEC0: count 0x01020304, 125000 Hz (float 0x47F42400), New_FEC_Cnt.
+            new byte[] { 0x04, 0x03, 0x02, 0x01, 0x00, 0x24, 0xF4, 0x47, 0x01 }.CopyTo(Data, 0);
+            // FEC3: count 0xFF, 1 Hz (float 0x3F800000), New_FEC_Cnt.
+            new byte[] { 0xFF, 0x00, 0x00, 0x00, 0x00, 0x00, 0x80, 0x3F, 0x01 }.CopyTo(Data, 27);
+            FEC_Packet_CoundAndRead Packet = new FEC_Packet_CoundAndRead(Data);
+            Assert.Equal(0x01020304u, Packet.FEC0_Count);
+            Assert.Equal(125000f, Packet.FEC0_Frequency);
+            Assert.Equal(FEC_Flag.New_FEC_Cnt, Packet.FEC0_Flag);
+            Assert.Equal(0u, Packet.FEC1_Count);
+            Assert.Equal(FEC_Flag.No_New_FEC_Cnt, Packet.FEC2_Flag);
+            Assert.Equal(0xFFu, Packet.FEC3_Count);
+            Assert.Equal(1f, Packet.FEC3_Frequency);
+            Assert.Equal(FEC_Flag.New_FEC_Cnt, Packet.FEC3_Flag);
+        }
+
+        private static byte[] Payload(byte First, byte[] Rest)
+        {
+            byte[] Data = new byte[Rest.Length + 1];
+            Data[0] = First;
+            Rest.CopyTo(Data, 1);
+            return Data;
+        }
+    }
+}
