@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO.Ports;
 using System.Windows.Forms;
@@ -29,21 +30,22 @@ namespace EVTARIX.obvoDex.EVM
             comboBox_Port = Add(Connection, new ComboBox(), 10, 22, 150);
             comboBox_Port.Items.AddRange(SerialPort.GetPortNames());
             button_Connect = Add(Connection, new Button { Text = "Connect" }, 170, 20, 100);
+            button_Connect.Click += button_Connect_Click;
 
             GroupBox Firmware = Add_Group("Firmware", 10, 70, 280, 55);
-            button_FirmwareVersion_Read = Add(Firmware, new Button { Text = "Read" }, 10, 20, 90);
+            button_FirmwareVersion_Read = Add_Request(Firmware, "Read", 10, 20, 90, button_FirmwareVersion_Read_Click);
             label_FirmwareVersion = Add(Firmware, new Label(), 110, 25, 160);
 
             GroupBox MSP430 = Add_Group("MSP430 memory", 10, 130, 280, 85);
             Add(MSP430, new Label { Text = "Address" }, 10, 25, 55);
             textBox_MSP430_Address = Add(MSP430, new TextBox(), 70, 22, 60);
-            button_MSP430_WordRead = Add(MSP430, new Button { Text = "Word Read" }, 140, 20, 80);
+            button_MSP430_WordRead = Add_Request(MSP430, "Word Read", 140, 20, 80, button_MSP430_WordRead_Click);
             label_MSP430_WordReadValue = Add(MSP430, new Label(), 225, 25, 50);
-            button_MSP430_ByteRead = Add(MSP430, new Button { Text = "Byte Read" }, 140, 50, 80);
+            button_MSP430_ByteRead = Add_Request(MSP430, "Byte Read", 140, 50, 80, button_MSP430_ByteRead_Click);
             label_MSP430_ByteReadValue = Add(MSP430, new Label(), 225, 55, 50);
 
             GroupBox Power = Add_Group("Power", 10, 220, 280, 55);
-            button_Power_Read = Add(Power, new Button { Text = "Read" }, 10, 20, 90);
+            button_Power_Read = Add_Request(Power, "Read", 10, 20, 90, button_Power_Read_Click);
             Add(Power, new Label { Text = "3V3" }, 110, 25, 30);
             label_Power_3V3 = Add(Power, new Label(), 140, 25, 45);
             Add(Power, new Label { Text = "5V0" }, 190, 25, 30);
@@ -56,7 +58,7 @@ namespace EVTARIX.obvoDex.EVM
             timer_MFG = new Timer { Interval = 1000 };
 
             GroupBox UART = Add_Group("UART", 300, 10, 300, 205);
-            button_UART_Read = Add(UART, new Button { Text = "Read" }, 10, 20, 90);
+            button_UART_Read = Add_Request(UART, "Read", 10, 20, 90, button_UART_Read_Click);
             textBox_UART_CharactersRead = Add(UART, new TextBox { Multiline = true, ScrollBars = ScrollBars.Vertical, Height = 145 }, 10, 50, 280);
 
             GroupBox Interrupts = Add_Group("Interrupts", 300, 220, 300, 145);
@@ -73,7 +75,7 @@ namespace EVTARIX.obvoDex.EVM
             foreach(ADC_VREF VREF in Enum.GetValues(typeof(ADC_VREF)))
                 comboBox_ADC_VREF.Items.Add(VREF);
             comboBox_ADC_VREF.SelectedIndex = 0;
-            button_ADC_ConvertAndRead = Add(ADC, new Button { Text = "Convert and Read" }, 140, 20, 130);
+            button_ADC_ConvertAndRead = Add_Request(ADC, "Convert and Read", 140, 20, 130, button_ADC_ConvertAndRead_Click);
             for(int i = 0; i < 4; i++)
                 Add(ADC, new Label { Text = "ADC" + i }, 10, 58 + 28 * i, 45);
             textBox_ADC0_HEX = Add(ADC, new TextBox(), 60, 55, 60);
@@ -86,7 +88,7 @@ namespace EVTARIX.obvoDex.EVM
             textBox_ADC3_FLT = Add(ADC, new TextBox(), 130, 139, 80);
 
             GroupBox FEC = Add_Group("FEC", 610, 190, 340, 175);
-            button_FEC_CountAndRead = Add(FEC, new Button { Text = "Count and Read" }, 10, 20, 130);
+            button_FEC_CountAndRead = Add_Request(FEC, "Count and Read", 10, 20, 130, button_FEC_CountAndRead_Click);
             for(int i = 0; i < 4; i++)
                 Add(FEC, new Label { Text = "FEC" + i }, 10, 58 + 28 * i, 40);
             textBox_FEC0_Count = Add(FEC, new TextBox(), 55, 55, 80);
@@ -101,6 +103,17 @@ namespace EVTARIX.obvoDex.EVM
             textBox_FEC1_Flag = Add(FEC, new TextBox(), 235, 83, 95);
             textBox_FEC2_Flag = Add(FEC, new TextBox(), 235, 111, 95);
             textBox_FEC3_Flag = Add(FEC, new TextBox(), 235, 139, 95);
+        }
+
+        // The request buttons stay disabled until Connect.
+        private readonly List<Button> Request_Buttons = new List<Button>();
+
+        private Button Add_Request(Control Parent, string Text, int X, int Y, int Width, EventHandler Click)
+        {
+            Button Request = Add(Parent, new Button { Text = Text, Enabled = false }, X, Y, Width);
+            Request.Click += Click;
+            Request_Buttons.Add(Request);
+            return Request;
         }
 
         private GroupBox Add_Group(string Text, int X, int Y, int Width, int Height)

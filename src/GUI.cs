@@ -1,4 +1,8 @@
+using System;
 using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.IO.Ports;
 using System.Windows.Forms;
 
 using EVTARIX.Sound;
@@ -11,9 +15,99 @@ namespace EVTARIX.obvoDex.EVM
         private int INT0_Cntr, INT1_Cntr, INT2_Cntr, INT3_Cntr;
         private bool MFG_FirmwareVersion_OK, MFG_ADC_DAC_OK, MFG_PWM_OK;
 
+        private SerialPort Serial_Port;
+        private Board Board;
+
         public GUI()
         {
             InitializeComponent();
+        }
+
+        private void button_Connect_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Serial_Port = new SerialPort(comboBox_Port.Text, 115200, Parity.None, 8, StopBits.One);
+                Serial_Port.Open();
+            }
+            catch(Exception Error)
+            {
+                MessageBox.Show("The port \"" + comboBox_Port.Text + "\" cannot be opened: " + Error.Message, Text);
+                return;
+            }
+            Connect(Serial_Port.BaseStream);
+        }
+
+        internal void Connect(Stream Port)
+        {
+            Board = new Board(Port);
+            Board.FirmwareVersion_Read_Received = DataReceivedFirmwareVersion_Read;
+            Board.MSP430_WordRead_Received = DataReceivedMSP430_WordRead;
+            Board.MSP430_ByteRead_Received = DataReceivedMSP430_ByteRead;
+            Board.UART_Packet_CharactersRead_Received = DataReceivedUART_Packet_CharactersRead;
+            Board.Power_ReadStatus_Received = DataReceivedPower_ReadStatus;
+            Board.ADC_ConvertAndRead_Received = DataReceivedADC_ConvertAndRead;
+            Board.FEC_Packet_CoundAndRead_Received = DataReceivedFEC_Packet_CoundAndRead;
+            Board.Interrupt_Received_Packet_Received = DataReceivedInterrupt_Received_Packet;
+            button_Connect.Enabled = false;
+            foreach(Button Request in Request_Buttons)
+                Request.Enabled = true;
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            // The reader thread is not waited for: it may be blocked in Invoke on this thread.
+            // Closing the port ends its read, and as a background thread it ends with the program.
+            if(Serial_Port != null)
+                Serial_Port.Close();
+            base.OnFormClosed(e);
+        }
+
+        private void button_FirmwareVersion_Read_Click(object sender, EventArgs e)
+        {
+            Board.Send(Command.FirmwareVersion_Read);
+        }
+
+        private void button_MSP430_WordRead_Click(object sender, EventArgs e)
+        {
+            Send_Address(Command.MSP430_WordRead);
+        }
+
+        private void button_MSP430_ByteRead_Click(object sender, EventArgs e)
+        {
+            Send_Address(Command.MSP430_ByteRead);
+        }
+
+        // The address is typed in hex and sent little-endian; anything else is refused.
+        private void Send_Address(Command Command)
+        {
+            ushort Address;
+            if(!ushort.TryParse(textBox_MSP430_Address.Text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out Address))
+            {
+                MessageBox.Show("The address must be a hex number from 0 to FFFF, such as 0200.", Text);
+                return;
+            }
+            Board.Send(Command, (byte)Address, (byte)(Address >> 8));
+        }
+
+        private void button_UART_Read_Click(object sender, EventArgs e)
+        {
+            Board.Send(Command.UART_Packet_CharactersRead);
+        }
+
+        private void button_Power_Read_Click(object sender, EventArgs e)
+        {
+            Board.Send(Command.Power_ReadStatus);
+        }
+
+        private void button_ADC_ConvertAndRead_Click(object sender, EventArgs e)
+        {
+            Board.Send(Command.ADC_ConvertAndRead, (byte)(ADC_VREF)comboBox_ADC_VREF.SelectedItem);
+        }
+
+        private void button_FEC_CountAndRead_Click(object sender, EventArgs e)
+        {
+            Board.Send(Command.FEC_Packet_CoundAndRead);
         }
 
 	    private delegate void DataReceivedMethodDelegate_FirmwareVersion_Read(FirmwareVersion_Read Packet);

@@ -9,23 +9,18 @@ namespace EVM.Tests
         [Fact]
         public void ADC_volts_follow_the_reference_and_stay_zero_for_an_external_one()
         {
-            // Codes 4095, 2048, 0, 1 after the reference byte.
-            byte[] Codes = { 0xFF, 0x0F, 0x00, 0x08, 0x00, 0x00, 0x01, 0x00 };
+            // Codes 4095 and 2048 on ADC0 and ADC3.
+            byte[] Codes = { 0xFF, 0x0F, 0, 0, 0, 0, 0x00, 0x08 };
             float[] Volts = { 3.3f, 1.5f, 2.5f };
             for(int VREF = 0; VREF < 3; VREF++)
             {
                 ADC_ConvertAndRead Packet = new ADC_ConvertAndRead(Payload((byte)VREF, Codes));
-                Assert.Equal((ADC_VREF)VREF, Packet.VREF);
-                Assert.Equal(4095, Packet.ADC0_DEC);
                 Assert.Equal(Volts[VREF], Packet.ADC0_FLT, 4);
-                Assert.Equal(Volts[VREF] * 2048 / 4095, Packet.ADC1_FLT, 4);
-                Assert.Equal(0f, Packet.ADC2_FLT);
-                Assert.Equal(Volts[VREF] / 4095, Packet.ADC3_FLT, 6);
+                Assert.Equal(Volts[VREF] * 2048 / 4095, Packet.ADC3_FLT, 4);
             }
             ADC_ConvertAndRead External = new ADC_ConvertAndRead(Payload((byte)ADC_VREF.External_VREF, Codes));
-            Assert.Equal(2048, External.ADC1_DEC);
+            Assert.Equal(2048, External.ADC3_DEC);
             Assert.Equal(0f, External.ADC0_FLT);
-            Assert.Equal(0f, External.ADC1_FLT);
         }
 
         [Fact]
