@@ -66,6 +66,8 @@ namespace EVTARIX.obvoDex.EVM
             }
             catch(IOException) { }
             catch(ObjectDisposedException) { }
+            // Mono's SerialPort stream reports a port closed during a read as a timeout.
+            catch(TimeoutException) { }
         }
 
         // False when the stream ends before the buffer is full.

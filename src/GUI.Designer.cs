@@ -99,10 +99,10 @@ namespace EVTARIX.obvoDex.EVM
             textBox_FEC1_Frequency = Add(FEC, new TextBox(), 140, 83, 90);
             textBox_FEC2_Frequency = Add(FEC, new TextBox(), 140, 111, 90);
             textBox_FEC3_Frequency = Add(FEC, new TextBox(), 140, 139, 90);
-            textBox_FEC0_Flag = Add(FEC, new TextBox(), 235, 55, 95);
-            textBox_FEC1_Flag = Add(FEC, new TextBox(), 235, 83, 95);
-            textBox_FEC2_Flag = Add(FEC, new TextBox(), 235, 111, 95);
-            textBox_FEC3_Flag = Add(FEC, new TextBox(), 235, 139, 95);
+            textBox_FEC0_Flag = Add(FEC, new TextBox(), 235, 55, 100);
+            textBox_FEC1_Flag = Add(FEC, new TextBox(), 235, 83, 100);
+            textBox_FEC2_Flag = Add(FEC, new TextBox(), 235, 111, 100);
+            textBox_FEC3_Flag = Add(FEC, new TextBox(), 235, 139, 100);
         }
 
         // The request buttons stay disabled until Connect.
