@@ -52,10 +52,11 @@ namespace EVTARIX.obvoDex.EVM
             label_Power_5V0 = Add(Power, new Label(), 220, 25, 50);
 
             GroupBox Manufacturing = Add_Group("Manufacturing test", 10, 280, 280, 85);
-            button_MFG_Start = Add(Manufacturing, new Button { Text = "Start" }, 10, 20, 90);
+            button_MFG_Start = Add_Request(Manufacturing, "Start", 10, 20, 90, button_MFG_Start_Click);
             textBox_MFG_Firmware = Add(Manufacturing, new TextBox(), 110, 22, 160);
             label_MFG_Result = Add(Manufacturing, new Label(), 10, 55, 260);
             timer_MFG = new Timer { Interval = 1000 };
+            timer_MFG.Tick += timer_MFG_Tick;
 
             GroupBox UART = Add_Group("UART", 300, 10, 300, 205);
             button_UART_Read = Add_Request(UART, "Read", 10, 20, 90, button_UART_Read_Click);

@@ -110,6 +110,34 @@ namespace EVTARIX.obvoDex.EVM
             Board.Send(Command.FEC_Packet_CoundAndRead);
         }
 
+        // Until the timer ticks, the three replies of a manufacturing run go to the
+        // DataReceivedManufacturing handlers, which only ever set the flags cleared here.
+        private void button_MFG_Start_Click(object sender, EventArgs e)
+        {
+            MFG_FirmwareVersion_OK = false;
+            MFG_ADC_DAC_OK = false;
+            MFG_PWM_OK = false;
+            textBox_MFG_Firmware.Text = "";
+            label_MFG_Result.Text = "";
+            Board.FirmwareVersion_Read_Received = DataReceivedManufacturing_FirmwareVersion_Read;
+            Board.ADC_ConvertAndRead_Received = DataReceivedManufacturing_ADC_ConvertAndRead;
+            Board.FEC_Packet_CoundAndRead_Received = DataReceivedManufacturing_FEC_Packet_CoundAndRead;
+            Board.Send(Command.FirmwareVersion_Read);
+            Board.Send(Command.ADC_ConvertAndRead, (byte)ADC_VREF.Internal_2V5);
+            Board.Send(Command.FEC_Packet_CoundAndRead);
+            timer_MFG.Start();
+        }
+
+        private void timer_MFG_Tick(object sender, EventArgs e)
+        {
+            timer_MFG.Stop();
+            Board.FirmwareVersion_Read_Received = DataReceivedFirmwareVersion_Read;
+            Board.ADC_ConvertAndRead_Received = DataReceivedADC_ConvertAndRead;
+            Board.FEC_Packet_CoundAndRead_Received = DataReceivedFEC_Packet_CoundAndRead;
+            string Failed = (MFG_FirmwareVersion_OK ? "" : " Firmware") + (MFG_ADC_DAC_OK ? "" : " ADC/DAC") + (MFG_PWM_OK ? "" : " PWM");
+            label_MFG_Result.Text = Failed == "" ? "PASS" : "FAIL:" + Failed;
+        }
+
 	    private delegate void DataReceivedMethodDelegate_FirmwareVersion_Read(FirmwareVersion_Read Packet);
         private void DataReceivedFirmwareVersion_Read(FirmwareVersion_Read Packet)
         {

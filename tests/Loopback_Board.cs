@@ -38,15 +38,7 @@ namespace EVM.Tests
         internal void Request(Button Button, byte[] Request, params byte[] Reply)
         {
             Button.PerformClick();
-            byte[] Got = new byte[Request.Length];
-            for(int Done = 0; Done < Got.Length; )
-            {
-                int Count = Board_Stream.Read(Got, Done, Got.Length - Done);
-                if(Count == 0)
-                    throw new EndOfStreamException();
-                Done += Count;
-            }
-            Assert.Equal(Request, Got);
+            Assert.Equal(Request, new BinaryReader(Board_Stream).ReadBytes(Request.Length));
             Send(Reply);
         }
 

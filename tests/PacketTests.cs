@@ -9,16 +9,18 @@ namespace EVM.Tests
         [Fact]
         public void ADC_volts_follow_the_reference_and_stay_zero_for_an_external_one()
         {
-            // Codes 4095 and 2048 on ADC0 and ADC3.
-            byte[] Codes = { 0xFF, 0x0F, 0, 0, 0, 0, 0x00, 0x08 };
+            // The reference, then codes 4095 and 2048 on ADC0 and ADC3.
+            byte[] Data = { 0, 0xFF, 0x0F, 0, 0, 0, 0, 0x00, 0x08 };
             float[] Volts = { 3.3f, 1.5f, 2.5f };
             for(int VREF = 0; VREF < 3; VREF++)
             {
-                ADC_ConvertAndRead Packet = new ADC_ConvertAndRead(Payload((byte)VREF, Codes));
+                Data[0] = (byte)VREF;
+                ADC_ConvertAndRead Packet = new ADC_ConvertAndRead(Data);
                 Assert.Equal(Volts[VREF], Packet.ADC0_FLT, 4);
                 Assert.Equal(Volts[VREF] * 2048 / 4095, Packet.ADC3_FLT, 4);
             }
-            ADC_ConvertAndRead External = new ADC_ConvertAndRead(Payload((byte)ADC_VREF.External_VREF, Codes));
+            Data[0] = (byte)ADC_VREF.External_VREF;
+            ADC_ConvertAndRead External = new ADC_ConvertAndRead(Data);
             Assert.Equal(2048, External.ADC3_DEC);
             Assert.Equal(0f, External.ADC0_FLT);
         }
@@ -40,14 +42,6 @@ namespace EVM.Tests
             Assert.Equal(0xFFu, Packet.FEC3_Count);
             Assert.Equal(1f, Packet.FEC3_Frequency);
             Assert.Equal(FEC_Flag.New_FEC_Cnt, Packet.FEC3_Flag);
-        }
-
-        private static byte[] Payload(byte First, byte[] Rest)
-        {
-            byte[] Data = new byte[Rest.Length + 1];
-            Data[0] = First;
-            Rest.CopyTo(Data, 1);
-            return Data;
         }
     }
 }
