@@ -24,7 +24,7 @@ namespace EVTARIX.obvoDex.EVM
         private void InitializeComponent()
         {
             Text = "EVM";
-            ClientSize = new Size(960, 375);
+            ClientSize = new Size(970, 375);
 
             GroupBox Connection = Add_Group("Connection", 10, 10, 280, 55);
             comboBox_Port = Add(Connection, new ComboBox(), 10, 22, 150);
@@ -71,7 +71,7 @@ namespace EVTARIX.obvoDex.EVM
             label_INT2_Cntr = Add(Interrupts, new Label { Text = "0" }, 185, 58, 30);
             label_INT3_Cntr = Add(Interrupts, new Label { Text = "0" }, 255, 58, 30);
 
-            GroupBox ADC = Add_Group("ADC", 610, 10, 340, 175);
+            GroupBox ADC = Add_Group("ADC", 610, 10, 350, 175);
             comboBox_ADC_VREF = Add(ADC, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }, 10, 22, 120);
             foreach(ADC_VREF VREF in Enum.GetValues(typeof(ADC_VREF)))
                 comboBox_ADC_VREF.Items.Add(VREF);
@@ -88,7 +88,7 @@ namespace EVTARIX.obvoDex.EVM
             textBox_ADC2_FLT = Add(ADC, new TextBox(), 130, 111, 80);
             textBox_ADC3_FLT = Add(ADC, new TextBox(), 130, 139, 80);
 
-            GroupBox FEC = Add_Group("FEC", 610, 190, 340, 175);
+            GroupBox FEC = Add_Group("FEC", 610, 190, 350, 175);
             button_FEC_CountAndRead = Add_Request(FEC, "Count and Read", 10, 20, 130, button_FEC_CountAndRead_Click);
             for(int i = 0; i < 4; i++)
                 Add(FEC, new Label { Text = "FEC" + i }, 10, 58 + 28 * i, 40);
@@ -100,10 +100,10 @@ namespace EVTARIX.obvoDex.EVM
             textBox_FEC1_Frequency = Add(FEC, new TextBox(), 140, 83, 90);
             textBox_FEC2_Frequency = Add(FEC, new TextBox(), 140, 111, 90);
             textBox_FEC3_Frequency = Add(FEC, new TextBox(), 140, 139, 90);
-            textBox_FEC0_Flag = Add(FEC, new TextBox(), 235, 55, 100);
-            textBox_FEC1_Flag = Add(FEC, new TextBox(), 235, 83, 100);
-            textBox_FEC2_Flag = Add(FEC, new TextBox(), 235, 111, 100);
-            textBox_FEC3_Flag = Add(FEC, new TextBox(), 235, 139, 100);
+            textBox_FEC0_Flag = Add(FEC, new TextBox(), 235, 55, 110);
+            textBox_FEC1_Flag = Add(FEC, new TextBox(), 235, 83, 110);
+            textBox_FEC2_Flag = Add(FEC, new TextBox(), 235, 111, 110);
+            textBox_FEC3_Flag = Add(FEC, new TextBox(), 235, 139, 110);
         }
 
         // The request buttons stay disabled until Connect.
